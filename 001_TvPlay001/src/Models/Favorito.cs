@@ -1,0 +1,23 @@
+using System;
+
+namespace TvPlay001.Models
+{
+    [Xamarin.Forms.Internals.Preserve(AllMembers = true)]
+    public class Favorito : IDisposable
+    {
+        [System.ComponentModel.DataAnnotations.Key]
+        public string Id { get; set; }
+        public string Image { get; set; }
+        public string IdCategory { get; set; }
+        public string category { get; set; }
+        public string Name { get; set; }
+        public string url { get; set; }
+        public string Tab { get; set; }
+
+
+        public void Dispose()
+        {
+            GC.SuppressFinalize(this);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace TvPlay001.Models
+{
+    [Xamarin.Forms.Internals.Preserve(AllMembers = true)]
+    public class SubCategory
+    {
+        [System.ComponentModel.DataAnnotations.Key]
+        public string Id { get; set; }
+        public string Category { get; set; }
+        public string Name { get; set; }
+        public string Image { get; set; }
+        public string Tab { get; set; }
+        public string TvgMsg { get; set; }
+    }
+}

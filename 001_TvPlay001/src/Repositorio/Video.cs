@@ -1,0 +1,68 @@
+using LiteDB;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TvPlay001.Classes;
+using TvPlay001.Models;
+
+namespace TvPlay001.Repositorio
+{
+    /// <summary>
+    /// Find here matches TvgId, not Name, despite the parameter name.
+    /// </summary>
+    public class Video : IRepositorio<Models.Video>
+    {
+        public List<Models.Video> Find(string name)
+        {
+            using (var db = new LiteDatabase(Configurar.LocalLiteDBPath))
+            {
+                // TvgId equality is exact and case-sensitive.
+                var items = db.GetCollection<Models.Video>().Find(m => m.TvgId.Equals(name));
+                return items.OrderBy(m => m.Name).ToList();
+            }
+        }
+
+        public Models.Video First(string name)
+        {
+            using (var db = new LiteDatabase(Configurar.LocalLiteDBPath))
+            {
+                // Returns the first video with this exact Name, or null when none match.
+                var items = db.GetCollection<Models.Video>().Find(m => m.Name.Equals(name)).FirstOrDefault();
+                return items;
+            }
+        }
+
+        public void DeleteAll()
+        {
+            using (var db = new LiteDatabase(Configurar.LocalLiteDBPath))
+            {
+                var col = db.GetCollection<Models.Video>();
+                // Materialising first avoids changing the collection while iterating it.
+                var items = col.FindAll().ToList();
+
+                foreach (var item in items)
+                {
+                    col.Delete(item.Id);
+                }
+            }
+        }
+
+        public void InsertAll(List<Models.Video> entitys)
+        {
+            using (var db = new LiteDatabase(Configurar.LocalLiteDBPath))
+            {
+                var col = db.GetCollection<Models.Video>();
+                // Inserted in one bulk call; a failure propagates to the caller.
+                col.Insert(entitys);
+            }
+        }
+
+
+        public void Dispose()
+        {
+            GC.SuppressFinalize(this);
+        }
+
+
+    }
+}

@@ -1,0 +1,31 @@
+using Android.Gms.Ads;
+using TvPlay001.Classes;
+using TvPlay001.Controles;
+using Acr.UserDialogs;
+using TvPlay001.Views;
+
+namespace TvPlay001.Droid.Renderer
+{
+    public static class Intersticial
+    {
+        public static InterstitialAd AdInterstitial;
+        public static AdRequest requestBuilder;
+
+        /// <summary>
+        /// Replaces the shared ad with a new one and starts loading it; IsLoaded stays false until
+        /// that load finishes.
+        /// </summary>
+        public static void Load(string adId)
+        {
+            AdInterstitial = new InterstitialAd(Configurar.Contexto)
+            {
+                AdUnitId = adId
+            };
+            requestBuilder = new AdRequest.Builder()
+                .AddTestDevice("12B99A2A8BC3183C10C9363BDA12EAE3")
+                .AddTestDevice("3A6CB6C87A9933E3B62752D2951A2DD9")
+                .Build();
+            AdInterstitial.LoadAd(requestBuilder);
+        }
+    }
+}
