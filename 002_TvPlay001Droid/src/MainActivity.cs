@@ -31,7 +31,7 @@ namespace TvPlay001.Droid
     /// Rotation and size changes do not recreate the activity, so OnCreate and its ad and channel
     /// setup run once.
     /// </summary>
-    [Activity(Label = "TvPlay Online", Icon = "@mipmap/icon", Theme = "@style/MainTheme", MainLauncher = false, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
+    [Activity(Label = "TvPlay Online", Icon = "@mipmap/icon", Theme = "@style/MainTheme", MainLauncher = true, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
     public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsAppCompatActivity, IRewardedVideoAdListener
     {
         public static IRewardedVideoAd RewardedVideoAd { get; set; }

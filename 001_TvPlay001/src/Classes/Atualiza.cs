@@ -19,7 +19,7 @@ namespace TvPlay001.Classes
         {
             try
             {
-                var client = new RestClient("https://pastebin.com/raw/PASTE_ID");
+                var client = new RestClient(Configurar.URLVersao);
                 client.Timeout = 30000;
                 var request = new RestRequest(Method.GET);
                 request.AddHeader("Postman-Token", "7f46ec87-c950-4b40-b7de-97ecc3f9890f");

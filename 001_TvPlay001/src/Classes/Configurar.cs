@@ -26,6 +26,7 @@ namespace TvPlay001.Classes
         public static object Contexto { get; set; }
         public static string LocalDBPath { get; set; }
         public static string LocalLiteDBPath { get; set; }
+        public static string URLVersao { get; set; }
         public static int NumeroDaVersao { get; set; }
         public static bool VersaoCompleta { get; set; }
         public static string StatusSenha { get; set; }
@@ -42,6 +43,7 @@ namespace TvPlay001.Classes
             Titulo = "TvPlay Online";
             NumeroDaVersao = 6;
             Versao = new Models.Versao();
+            URLVersao = Environment.GetEnvironmentVariable("TVPLAY_URL_VERSAO") ?? "https://pastebin.com/raw/PASTE_ID";
             DataPublicacao = DateTime.ParseExact("15/10/2020 19:00:00", "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
         }
 

@@ -2,7 +2,6 @@ using System;
 using TvPlay001.Classes;
 using TvPlay001.Controles;
 using TvPlay001.Models;
-using TvPlay001.Services;
 using TvPlay001.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -4,7 +4,6 @@ using TvPlay001.Controles;
 using Acr.UserDialogs;
 using TvPlay001.Classes;
 using TvPlay001.Droid.Renderer;
-using TvPlay001.Droid.Services;
 using Xamarin.Forms.Platform.Android;
 
 [assembly: Xamarin.Forms.ExportRenderer(typeof(AdmobControl), typeof(AdMobRenderer))]

@@ -17,7 +17,7 @@ namespace TvPlay001.Droid.Renderer
         /// </summary>
         public static void Load(string adId)
         {
-            AdInterstitial = new InterstitialAd(Configurar.Contexto)
+            AdInterstitial = new InterstitialAd((Android.Content.Context)Configurar.Contexto)
             {
                 AdUnitId = adId
             };

@@ -1,6 +1,8 @@
 using System.Threading.Tasks;
 using TvPlay001.Controles;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TvPlay001.Droid.Renderer.InterstitialAdsImplementation))]
+
 namespace TvPlay001.Droid.Renderer
 {
     public class InterstitialAdsImplementation : IAdmobInterstitialAds

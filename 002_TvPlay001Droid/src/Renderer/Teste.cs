@@ -16,6 +16,8 @@ using Xamarin.Forms;
 using static Android.Provider.Settings;
 using Device = Xamarin.Forms.Device;
 
+[assembly: Dependency(typeof(Teste))]
+
 namespace TvPlay001.Droid.Renderer
 {
     public class Teste : ITeste
@@ -296,7 +298,7 @@ namespace TvPlay001.Droid.Renderer
             else if (path.Pacote == "com.iptvplay.interno")
             {
                 // The built-in player receives the raw URL string, not the parsed Uri.
-                intent = new Intent(Configurar.Contexto, typeof(PlayerInternoActivity));
+                intent = new Intent((Context)Configurar.Contexto, typeof(PlayerInternoActivity));
                 intent.PutExtra("canalURLAssistir", path.URL);
             }
             else if (path.Pacote == "com.android.chrome")
@@ -315,7 +317,7 @@ namespace TvPlay001.Droid.Renderer
                 }
                 catch
                 {
-                    intent = new Intent(Configurar.Contexto, typeof(PlayerInternoActivity));
+                    intent = new Intent((Context)Configurar.Contexto, typeof(PlayerInternoActivity));
                     intent.PutExtra("canalURLAssistir", path.URL);
                 }
             }
@@ -340,7 +342,7 @@ namespace TvPlay001.Droid.Renderer
                         });
                     }
                 }
-                Toast.MakeText(Configurar.Contexto, "Item foi adicionado aos favoritos!", ToastLength.Long).Show();
+                Toast.MakeText((Context)Configurar.Contexto, "Item foi adicionado aos favoritos!", ToastLength.Long).Show();
                 return;
             }
             else if (path.Pacote == "remove.favoritos")
@@ -350,7 +352,7 @@ namespace TvPlay001.Droid.Renderer
                     // The toast is shown whether or not anything was deleted.
                     db.Delete(path.Favorito);
                 }
-                Toast.MakeText(Configurar.Contexto, "Item foi removido dos favoritos!", ToastLength.Long).Show();
+                Toast.MakeText((Context)Configurar.Contexto, "Item foi removido dos favoritos!", ToastLength.Long).Show();
                 return;
             }
             else if (path.Pacote == "com.mxtech.videoplayer.ad")
@@ -437,7 +439,7 @@ namespace TvPlay001.Droid.Renderer
         {
             try
             {
-                AlertDialog.Builder alert = new AlertDialog.Builder(Configurar.Contexto);
+                AlertDialog.Builder alert = new AlertDialog.Builder((Context)Configurar.Contexto);
                 alert.SetTitle(Configurar.Titulo);
                 alert.SetMessage(message);
                 alert.SetPositiveButton("Instalar Player", (senderAlert, args) =>
@@ -465,7 +467,7 @@ namespace TvPlay001.Droid.Renderer
             }
             catch (Exception erro)
             {
-                Toast.MakeText(Configurar.Contexto, erro.Message, ToastLength.Long).Show();
+                Toast.MakeText((Context)Configurar.Contexto, erro.Message, ToastLength.Long).Show();
             }
         }
 
@@ -509,7 +511,7 @@ namespace TvPlay001.Droid.Renderer
         {
             try
             {
-                AlertDialog.Builder alert = new AlertDialog.Builder(Configurar.Contexto);
+                AlertDialog.Builder alert = new AlertDialog.Builder((Context)Configurar.Contexto);
                 alert.SetTitle("Atenção");
                 alert.SetMessage(message);
                 Dialog dialog = alert.Create();
@@ -517,7 +519,7 @@ namespace TvPlay001.Droid.Renderer
             }
             catch (Exception erro)
             {
-                Toast.MakeText(Configurar.Contexto, erro.Message, ToastLength.Long).Show();
+                Toast.MakeText((Context)Configurar.Contexto, erro.Message, ToastLength.Long).Show();
             }
         }
 
