@@ -288,6 +288,7 @@ namespace Android.Stub
                         if (Mostrar(false) || ultima.Contains("loading:"))
                             mudou = DateTime.Now;
                     }
+                    Mostrar(true);
                     continue;
                 }
                 try

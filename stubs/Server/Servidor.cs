@@ -9,10 +9,10 @@ public static class Servidor
 {
     const string Senha = "WMS_AUTH_PASSWORD";
     const string Formato = "M/d/yyyy h:mm:ss tt";
-    public const int Validade = 20;
-    public const string Chave = "chave";
+    const string Chave = "chave";
 
-    public static WebApplication Criar(string[] args, string pasta)
+    /// <summary>validade: the minutes a signature stays valid.</summary>
+    public static WebApplication Criar(string[] args, string pasta, int validade = 20)
     {
         var builder = WebApplication.CreateBuilder(args);
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
@@ -21,7 +21,7 @@ public static class Servidor
 
         app.MapGet("/auth.php", (HttpContext c) =>
         {
-            var texto = $"{DateTime.UtcNow.ToString(Formato, CultureInfo.InvariantCulture)}|{c.Request.Host}|{Ip(c)}|{Validade}|{Chave}";
+            var texto = $"{DateTime.UtcNow.ToString(Formato, CultureInfo.InvariantCulture)}|{c.Request.Host}|{Ip(c)}|{validade}|{Chave}";
             return Base64(Base64(texto));
         });
 
