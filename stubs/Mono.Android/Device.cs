@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using DiagnosticListener = System.Diagnostics.DiagnosticListener;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -19,6 +20,29 @@ namespace Android.Stub
     {
         static readonly BlockingCollection<Action> fila = new BlockingCollection<Action>();
         static readonly string[] ordem = { "loading:", "video:", "alert:", "choose:", "input:", "dialog:", "interstitial:", "toast:", "started:", "opened:", "notification" };
+
+        static int pedidos;
+
+        /// <summary>Counts the app's HTTP requests in flight, so that `wait` waits for them too.</summary>
+        class Rede : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            public void OnNext(DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                    listener.Subscribe(this);
+            }
+            public void OnNext(KeyValuePair<string, object> evento)
+            {
+                if (evento.Key == "System.Net.Http.Request")
+                    Interlocked.Increment(ref pedidos);
+                else if (evento.Key == "System.Net.Http.Response")
+                    Interlocked.Decrement(ref pedidos);
+            }
+            public void OnCompleted() { }
+            public void OnError(Exception error) { }
+        }
+
+        static Device() => DiagnosticListener.AllListeners.Subscribe(new Rede());
 
         public static Thread MainThread { get; private set; }
         public static bool Online { get; set; } = true;
@@ -285,7 +309,7 @@ namespace Android.Stub
                     while (DateTime.Now - mudou < TimeSpan.FromSeconds(1) && DateTime.Now - inicio < TimeSpan.FromSeconds(30))
                     {
                         Thread.Sleep(100);
-                        if (Mostrar(false) || ultima.Contains("loading:"))
+                        if (Mostrar(false) || ultima.Contains("loading:") || pedidos > 0)
                             mudou = DateTime.Now;
                     }
                     Mostrar(true);
