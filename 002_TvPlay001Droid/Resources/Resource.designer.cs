@@ -28,9 +28,6 @@ namespace TvPlay001.Droid
 			
 			// aapt resource value: 0x7F060000
 			public const int icon = 2131099648;
-			
-			// aapt resource value: 0x7F060001
-			public const int search = 2131099649;
 		}
 		
 		public partial class Id
@@ -54,13 +51,6 @@ namespace TvPlay001.Droid
 			
 			// aapt resource value: 0x7F080002
 			public const int videoview = 2131230722;
-		}
-		
-		public partial class Mipmap
-		{
-			
-			// aapt resource value: 0x7F090000
-			public const int icon = 2131296256;
 		}
 	}
 }
