@@ -17,9 +17,10 @@ public class TrabalhosTests
             Assert.Contains(Categorias, Tela(primeira));
             Assert.DoesNotContain("== popup", primeira);
 
-            var segunda = aparelho.Rodar("wait", urlVersao: "http://127.0.0.1:9/versao.json");
+            var segunda = aparelho.Rodar("wait; answer OK; menu Avaliar", urlVersao: "http://127.0.0.1:9/versao.json");
             Assert.Contains(Categorias, Tela(segunda, 0));
-            Assert.Contains("alert: Info | Não foi possível conectar no servidor. | [OK]", Tela(segunda));
+            Assert.Contains("alert: Info | Não foi possível conectar no servidor. | [OK]", Tela(segunda, 1));
+            Assert.Contains($"opened: {aparelho.Endereco}/loja", Tela(segunda));
         }
     }
 
