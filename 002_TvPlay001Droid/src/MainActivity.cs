@@ -383,12 +383,17 @@ namespace TvPlay001.Droid
         }
         public void SendNotificatios(Firebase.Messaging.RemoteMessage message)
         {
-            // Only messages with a notification payload are handled; for data-only messages
-            // GetNotification() returns null.
+            // Only messages with a notification payload are handled; a data-only message, whose
+            // GetNotification() is null, is ignored.
+            if (message.GetNotification() == null)
+                return;
             var body = message.GetNotification().Body;
             var title = message.GetNotification().Title;
 
             var bulider = new Notification.Builder(this);
+            // From API 26 a notification without the channel that MainActivity creates is dropped.
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
+                bulider.SetChannelId(MainActivity.CHANNEL_ID);
             bulider.SetSmallIcon(Resource.Drawable.icon);
             var intent = new Intent(this, typeof(MainActivity));
             // ClearTop brings back the existing MainActivity and removes any activities above it,
@@ -474,7 +479,7 @@ namespace TvPlay001.Droid
         protected override void OnPause()
         {
             base.OnPause();
-            videoView.Start();
+            videoView.Pause();
         }
 
         protected override void OnDestroy()

@@ -1,5 +1,5 @@
-// Stand-in of Firebase: holds a device token and hands the console's `push TITLE | BODY` and
-// `token` to the app's services found by their IntentFilter actions.
+// Stand-in of Firebase: holds a device token and hands the console's `push TITLE | BODY` (a bare
+// `push` is a data-only message) and `token` to the app's services found by their IntentFilter actions.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -19,7 +19,7 @@ namespace Firebase
                 {
                     var partes = argumento.Split('|');
                     foreach (var servico in Servicos<Messaging.FirebaseMessagingService>("com.google.firebase.MESSAGING_EVENT"))
-                        servico.OnMessageReceived(new Messaging.RemoteMessage(partes[0].Trim(), partes.Length > 1 ? partes[1].Trim() : ""));
+                        servico.OnMessageReceived(argumento == "" ? new Messaging.RemoteMessage() : new Messaging.RemoteMessage(partes[0].Trim(), partes.Length > 1 ? partes[1].Trim() : ""));
                     return true;
                 }
                 if (comando == "token")
@@ -68,6 +68,8 @@ namespace Firebase.Messaging
     {
         readonly Notification notificacao;
 
+        /// <summary>A data-only message: no notification payload.</summary>
+        public RemoteMessage() { }
         public RemoteMessage(string title, string body) { notificacao = new Notification { Title = title, Body = body }; }
 
         public Notification GetNotification() => notificacao;

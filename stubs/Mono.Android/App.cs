@@ -183,7 +183,7 @@ namespace Android.App
 
     public class Notification
     {
-        internal string Title, Text;
+        internal string Title, Text, ChannelId;
 
         public class Builder
         {
@@ -198,6 +198,7 @@ namespace Android.App
             public Builder SetContentText(string text) { notificacao.Text = text; return this; }
             public Builder SetDefaults(NotificationDefaults defaults) => this;
             public Builder SetAutoCancel(bool autoCancel) => this;
+            public Builder SetChannelId(string channelId) { notificacao.ChannelId = channelId; return this; }
             public Notification Build() => notificacao;
         }
     }
@@ -208,8 +209,14 @@ namespace Android.App
         readonly List<string> canais = new List<string>();
 
         public void CreateNotificationChannel(NotificationChannel channel) => canais.Add(channel.Id);
-        public void Notify(int id, Notification notification) =>
-            Device.Notifications[id] = $"{notification.Title} | {notification.Text}";
+        /// <summary>From API 26 a notification whose channel was not created is dropped, as Android does.</summary>
+        public void Notify(int id, Notification notification)
+        {
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O && !canais.Contains(notification.ChannelId))
+                Android.Util.Log.Debug("NotificationService", "No Channel found for channelId=" + notification.ChannelId);
+            else
+                Device.Notifications[id] = $"{notification.Title} | {notification.Text}";
+        }
     }
 
     [Flags]

@@ -123,8 +123,16 @@ namespace Android.Widget
         public void SetOnPreparedListener(MediaPlayer.IOnPreparedListener listener) => preparado = listener;
         public void SetOnErrorListener(MediaPlayer.IOnErrorListener listener) => erro = listener;
 
+        public void Pause()
+        {
+            if (estado == "playing")
+                estado = "paused";
+        }
+
         public async void Start()
         {
+            if (estado == "paused")
+                estado = "playing";
             if (estado != null)
                 return;
             estado = "";

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;
 
@@ -100,7 +101,8 @@ public sealed class Aparelho : IDisposable
 
     public void Dispose()
     {
-        servidor.StopAsync().Wait();
+        // Off the device's main-thread context, which nothing pumps once a test has left it.
+        Task.Run(() => servidor.StopAsync()).Wait();
         foreach (var pasta in new[] { Home, Dados })
             try { Directory.Delete(pasta, true); } catch (IOException) { }
     }

@@ -46,6 +46,24 @@ public class AplicativoTests : IDisposable
     }
 
     [Fact]
+    public void PlayerInterno_PausaQuandoOutraAtividadeFicaNaFrenteEVoltaATocar()
+    {
+        using (var aparelho = new Aparelho())
+        {
+            Iniciar();
+            DependencyService.Get<ITeste>().Init(new PlayerPath { Pacote = "com.iptvplay.interno", URL = aparelho.Endereco + "/lista.json" });
+            var player = CrossCurrentActivity.Current.Activity;
+            Device.Pump(TimeSpan.FromSeconds(1));
+            Assert.EndsWith("playing", player.Screen().Last());
+
+            player.StartActivity(new Android.Content.Intent(player, typeof(MainActivity2)));
+            Assert.EndsWith("paused", player.Screen().Last());
+            CrossCurrentActivity.Current.Activity.Finish();
+            Assert.EndsWith("playing", player.Screen().Last());
+        }
+    }
+
+    [Fact]
     public void Compartilhamento_LinkEEmailEntregamUmaIntencaoDeEnvio()
     {
         Iniciar();

@@ -162,8 +162,10 @@ public class TrabalhosTests
     {
         using (var aparelho = new Aparelho())
         {
-            var saida = aparelho.Rodar("push Jogo hoje | Assista às 21h; token");
-            Assert.Contains("notification 1: Jogo hoje | Assista às 21h", Tela(saida, 1));
+            var saida = aparelho.Rodar("push; push Jogo hoje | Assista às 21h; token");
+            Assert.DoesNotContain("! ", Tela(saida, 1));
+            Assert.DoesNotContain("notification", Tela(saida, 1));
+            Assert.Contains("notification 1: Jogo hoje | Assista às 21h", Tela(saida, 2));
             Assert.Contains("D/MyFirebaseIIDService: Refreshed token received.", saida);
         }
     }

@@ -499,7 +499,7 @@ namespace TvPlay001.Droid.Renderer
             intent.SetFlags(ActivityFlags.ClearTop);
             // NewTask is required because the activity is started from the application context
             // rather than an Activity.
-            intent.SetFlags(ActivityFlags.NewTask);
+            intent.AddFlags(ActivityFlags.NewTask);
             Android.App.Application.Context.StartActivity(intent);
         }
 
