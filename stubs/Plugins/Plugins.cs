@@ -1,5 +1,6 @@
-// Stand-ins of Acr.UserDialogs (one shared loading indicator), Xam.Plugin.Connectivity (the
-// device's network state), XF.Material (an input dialog on the console) and Plugin.CurrentActivity.
+// Stand-ins of Acr.UserDialogs (loading dialogs: each Loading call shows its own until its Hide,
+// ShowLoading/HideLoading share one), Xam.Plugin.Connectivity (the device's network state),
+// XF.Material (an input dialog on the console) and Plugin.CurrentActivity.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -16,31 +17,49 @@ namespace Acr.UserDialogs
     public interface IUserDialogs
     {
         IProgressDialog Loading(string title = null);
+        void ShowLoading(string title = null);
+        void HideLoading();
     }
 
     public static class UserDialogs
     {
-        class Carregando : IUserDialogs, IProgressDialog
+        class Carregando : IProgressDialog
         {
-            public volatile string Titulo;
+            public string Titulo;
+
+            public void Hide()
+            {
+                lock (abertos) abertos.Remove(this);
+            }
+        }
+
+        class Dialogos : IUserDialogs
+        {
+            IProgressDialog carregando;
 
             public IProgressDialog Loading(string title = null)
             {
-                Titulo = title ?? "";
-                return this;
+                var dialogo = new Carregando { Titulo = title ?? "" };
+                lock (abertos) abertos.Add(dialogo);
+                return dialogo;
             }
 
-            public void Hide() => Titulo = null;
+            public void ShowLoading(string title = null) => carregando = carregando ?? Loading(title);
+
+            public void HideLoading()
+            {
+                carregando?.Hide();
+                carregando = null;
+            }
         }
 
-        static readonly Carregando carregando = new Carregando();
+        static readonly List<Carregando> abertos = new List<Carregando>();
 
-        public static IUserDialogs Instance => carregando;
+        public static IUserDialogs Instance { get; } = new Dialogos();
 
         public static void Init(Activity activity) => Device.Overlays.Add(() =>
         {
-            var titulo = carregando.Titulo;
-            return titulo == null ? new string[0] : new[] { "loading: " + titulo };
+            lock (abertos) return abertos.ConvertAll(d => "loading: " + d.Titulo);
         });
     }
 }

@@ -3,9 +3,11 @@
 // action sheets and prompts, taps, menus, buttons, entries and the search bar from the console.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using Android.OS;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
@@ -17,6 +19,7 @@ namespace Xamarin.Forms.Platform.Android
     public class FormsAppCompatActivity : global::Android.Support.V7.App.AppCompatActivity
     {
         static readonly ConditionalWeakTable<Element, IVisualElementRenderer> renderers = new ConditionalWeakTable<Element, IVisualElementRenderer>();
+        static readonly ConditionalWeakTable<object, object> vigiadas = new ConditionalWeakTable<object, object>();
         readonly List<object> dialogos = new List<object>();
         Application aplicacao;
         Page mostrada;
@@ -35,9 +38,9 @@ namespace Xamarin.Forms.Platform.Android
         protected void LoadApplication(Application application)
         {
             aplicacao = application;
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (p, a) => { lock (dialogos) dialogos.Add(a); });
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (p, a) => { lock (dialogos) dialogos.Add(a); });
-            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (p, a) => { lock (dialogos) dialogos.Add(a); });
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (p, a) => Mostrar(a));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (p, a) => Mostrar(a));
+            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (p, a) => Mostrar(a));
             ADevice.Tick += Atualizar;
             ADevice.Commands.Add(Comando);
         }
@@ -59,6 +62,19 @@ namespace Xamarin.Forms.Platform.Android
             base.OnStop();
             parada = true;
             aplicacao?.SendSleep();
+        }
+
+        /// <summary>Android builds a dialog only on a thread with a looper: here, the main thread.</summary>
+        void Mostrar(object dialogo)
+        {
+            NaThreadPrincipal("Can't create handler inside thread that has not called Looper.prepare()");
+            lock (dialogos) dialogos.Add(dialogo);
+        }
+
+        static void NaThreadPrincipal(string erro)
+        {
+            if (Thread.CurrentThread != ADevice.MainThread)
+                throw new InvalidOperationException(erro);
         }
 
         public void SetStatusBarColor(global::Android.Graphics.Color color) { }
@@ -85,11 +101,20 @@ namespace Xamarin.Forms.Platform.Android
                 yield return popup;
         }
 
-        /// <summary>Enables every page shown, and sends appearing to the page that comes to the top.</summary>
+        /// <summary>
+        /// Enables every page shown, and sends appearing to the page that comes to the top. A list
+        /// shown whose items change off the main thread fails as Android's adapter does.
+        /// </summary>
         void Atualizar()
         {
             foreach (var pagina in Paginas().ToList())
                 ((IVisualElementController)pagina).IsPlatformEnabled = true;
+            foreach (var lista in Paginas().SelectMany(Visiveis).OfType<ListView>().ToList())
+                if (lista.ItemsSource is INotifyCollectionChanged itens && !vigiadas.TryGetValue(itens, out _))
+                {
+                    vigiadas.Add(itens, null);
+                    itens.CollectionChanged += (s, e) => NaThreadPrincipal("The content of the adapter has changed but ListView did not receive a notification. Make sure the content of your adapter is not modified from a background thread, but only from the UI thread.");
+                }
             var atual = Atual;
             if (!iniciada || parada || atual == mostrada)
                 return;

@@ -123,13 +123,13 @@ public class RegrasTests
     {
         using (var aparelho = new Aparelho())
         {
-            var instalados = aparelho.Rodar("wait; tap 2; wait; tap 1; wait; tap 1; answer MX Player; tap 1; answer VLC; tap 1; answer Chrome; wait", "com.mxtech.videoplayer.pro,org.videolan.vlc");
-            Assert.Matches(@"started: android.intent.action.VIEW http://127.0.0.1:\d+/live/chave-noticias1/playlist.m3u8\?wmsAuthSign=\S+ video/\* package=com.mxtech.videoplayer.pro title=TvPlay Online headers=User-Agent,IxrodorTvPlayOnline/1.0", Tela(instalados, 7));
-            Assert.Contains("video/* package=org.videolan.vlc title=TvPlay Online", Tela(instalados, 9));
+            var instalados = aparelho.Rodar("wait; tap 2; wait; tap 1; wait; tap 1; answer MX Player; wait; tap 1; answer VLC; wait; tap 1; answer Chrome; wait", "com.mxtech.videoplayer.pro,org.videolan.vlc");
+            Assert.Matches(@"started: android.intent.action.VIEW http://127.0.0.1:\d+/live/chave-noticias1/playlist.m3u8\?wmsAuthSign=\S+ video/\* package=com.mxtech.videoplayer.pro title=TvPlay Online headers=User-Agent,IxrodorTvPlayOnline/1.0", Tela(instalados, 8));
+            Assert.Contains("video/* package=org.videolan.vlc title=TvPlay Online", Tela(instalados, 11));
             Assert.Contains("== PlayerInternoActivity ==", Tela(instalados));
 
-            var semPlayer = aparelho.Rodar("wait; tap 2; wait; tap 1; wait; tap 1; answer MX Player; answer Instalar Player");
-            Assert.Contains("dialog: TvPlay Online | Você não tem o 'MX Player' instalado, clique a baixo para instalar! | [Instalar Player] [Cancelar]", Tela(semPlayer, 7));
+            var semPlayer = aparelho.Rodar("wait; tap 2; wait; tap 1; wait; tap 1; answer MX Player; wait; answer Instalar Player");
+            Assert.Contains("dialog: TvPlay Online | Você não tem o 'MX Player' instalado, clique a baixo para instalar! | [Instalar Player] [Cancelar]", Tela(semPlayer, 8));
             Assert.Contains("opened: https://play.google.com/store/apps/details?id=com.mxtech.videoplayer.ad", Tela(semPlayer));
         }
     }

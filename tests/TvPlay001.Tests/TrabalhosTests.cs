@@ -34,6 +34,7 @@ public class TrabalhosTests
             var saida = aparelho.Rodar("wait; menu Atualizar; wait; network off; menu Atualizar");
             Assert.DoesNotContain("NOVA CATEGORIA", Tela(saida, 1));
             Assert.Contains("6. NOVA CATEGORIA", Tela(saida, 3));
+            Assert.DoesNotContain("loading:", Tela(saida, 4));
             Assert.Contains("alert: Info | A conexão com a internet aparenta estar offline | [OK]", Tela(saida));
         }
     }
@@ -47,6 +48,7 @@ public class TrabalhosTests
             Assert.Contains("== Pesquisa ==", Tela(saida, 2));
             Assert.Contains("interstitial: ADMOB_INTERSTITIAL_ID", Tela(saida, 2));
             Assert.Contains("1. NOTICIAS", Tela(saida, 4));
+            Assert.DoesNotContain("loading:", Tela(saida, 4));
             Assert.DoesNotContain("2.", Tela(saida, 4));
             Assert.Contains("== NOTICIAS ==", Tela(saida));
             Assert.Contains("1. CANAL NOTICIAS 1\n2. CANAL NOTICIAS 2", Tela(saida));
@@ -94,12 +96,12 @@ public class TrabalhosTests
         using (var aparelho = new Aparelho())
         {
             var saida = aparelho.Rodar("wait; tap 2; wait; tap 1; wait; tap 2; answer Adicionar item aos favoritos!; wait; back; back; tap 1; wait; tap 1; wait; tap 2; answer Remover item dos favoritos!; wait; back; back; tap 1; wait");
-            Assert.Contains("toast: Item foi adicionado aos favoritos!", Tela(saida, 7));
+            Assert.Contains("toast: Item foi adicionado aos favoritos!", Tela(saida, 8));
             Assert.Contains("== Favoritos ==", Tela(saida, 12));
             Assert.Contains("1. CANAL NOTICIAS 2", Tela(saida, 12));
             Assert.Contains("== NOTICIAS ==", Tela(saida, 14));
             Assert.Contains("[Remover item dos favoritos!]", Tela(saida, 15));
-            Assert.Contains("toast: Item foi removido dos favoritos!", Tela(saida, 16));
+            Assert.Contains("toast: Item foi removido dos favoritos!", Tela(saida, 17));
             Assert.Contains("label: Adicione seus canais favoritos!", Tela(saida));
         }
     }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -91,6 +93,26 @@ public class UnidadeTests : IDisposable
         Assert.Matches(@"^server_time=12/13/2026 7:00:00 PM&hash_value=\S{22}==&validminutes=20$", campos);
         Assert.NotEqual(assinatura, Configurar.BuildProtectedURLWithValidity("WMS_AUTH_PASSWORD", "127.0.0.2", 20, "12/13/2026 7:00:00 PM"));
         Assert.NotEqual(assinatura, Configurar.BuildProtectedURLWithValidity("WMS_AUTH_PASSWORD", "127.0.0.1", 21, "12/13/2026 7:00:00 PM"));
+    }
+
+    [Fact]
+    public async Task InitVersao_EsperaOServidorSemPrenderQuemChama()
+    {
+        var ouvinte = new TcpListener(IPAddress.Loopback, 0);
+        ouvinte.Start();
+        Configurar.URLVersao = $"http://127.0.0.1:{((IPEndPoint)ouvinte.LocalEndpoint).Port}/versao.json";
+        var tarefa = new Atualiza().InitVersao();
+        Assert.False(tarefa.IsCompleted);
+        using (var conexao = await ouvinte.AcceptTcpClientAsync())
+        {
+            var fluxo = conexao.GetStream();
+            await fluxo.ReadAsync(new byte[8192], 0, 8192);
+            var corpo = File.ReadAllBytes(Dados("versao.json"));
+            await fluxo.WriteAsync(Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Length: {corpo.Length}\r\nConnection: close\r\n\r\n").Concat(corpo).ToArray());
+        }
+        Assert.True(await tarefa);
+        Assert.Equal("TvPlayOnline/1.0", Configurar.Versao.User);
+        ouvinte.Stop();
     }
 
     [Fact]

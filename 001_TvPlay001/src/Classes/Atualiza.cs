@@ -25,7 +25,7 @@ namespace TvPlay001.Classes
                 request.AddHeader("Postman-Token", "7f46ec87-c950-4b40-b7de-97ecc3f9890f");
                 request.AddHeader("cache-control", "no-cache");
 
-                IRestResponse response = client.Execute(request);
+                IRestResponse response = await client.ExecuteAsync(request);
                 if (response.IsSuccessful)
                 {
                     Versao ver = JsonConvert.DeserializeObject<Versao>(response.Content);
@@ -81,7 +81,8 @@ namespace TvPlay001.Classes
                         Configurar.Versao = versaoRepositorio.First();
                     }
 
-                    var alerta = Application.Current?.MainPage?.DisplayAlert("Info", "Não foi possível conectar no servidor.", "OK");
+                    // Callers run this on a worker thread, and alerts are shown on the main thread.
+                    var alerta = Application.Current?.MainPage == null ? null : Device.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayAlert("Info", "Não foi possível conectar no servidor.", "OK"));
                     if (alerta != null)
                     {
                         await alerta;
@@ -91,7 +92,7 @@ namespace TvPlay001.Classes
             }
             catch
             {
-                var alerta = Application.Current?.MainPage?.DisplayAlert("Info", "Não foi possível conectar no servidor (ex).", "OK");
+                var alerta = Application.Current?.MainPage == null ? null : Device.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayAlert("Info", "Não foi possível conectar no servidor (ex).", "OK"));
                 if (alerta != null)
                 {
                     await alerta;
@@ -119,7 +120,7 @@ namespace TvPlay001.Classes
 
                 if (Configurar.Versao.URLListaTV == null)
                 {
-                    var alerta = Application.Current?.MainPage?.DisplayAlert("Info", "Não foi possível conectar no servidor.", "OK");
+                    var alerta = Application.Current?.MainPage == null ? null : Device.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayAlert("Info", "Não foi possível conectar no servidor.", "OK"));
                     if (alerta != null)
                     {
                         await alerta;
@@ -142,7 +143,7 @@ namespace TvPlay001.Classes
                     client.Timeout = 30000;
                     var request = new RestRequest(Method.GET);
                     request.AddHeader("cache-control", "no-cache");
-                    IRestResponse response = client.Execute(request);
+                    IRestResponse response = await client.ExecuteAsync(request);
 
 
                     if (response.IsSuccessful)
@@ -193,7 +194,7 @@ namespace TvPlay001.Classes
             }
             catch
             {
-                var alerta = Application.Current?.MainPage?.DisplayAlert("Info", "Não foi possível conectar no servidor (ex).", "OK");
+                var alerta = Application.Current?.MainPage == null ? null : Device.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayAlert("Info", "Não foi possível conectar no servidor (ex).", "OK"));
                 if (alerta != null)
                 {
                     await alerta;
@@ -216,7 +217,7 @@ namespace TvPlay001.Classes
                     var request = new RestRequest(Method.GET);
                     request.AddHeader("Postman-Token", "212bf38d-a23e-443e-a922-7fce1ea852ec");
                     request.AddHeader("cache-control", "no-cache");
-                    IRestResponse response = client.Execute(request);
+                    IRestResponse response = await client.ExecuteAsync(request);
                     if (response.IsSuccessful)
                     {
                         var resultado = Configurar.Base64Decode(Configurar.Base64Decode(response.Content)).Replace("\n", "").Replace("\n", "").Split('|');

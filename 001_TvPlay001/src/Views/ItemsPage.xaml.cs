@@ -148,7 +148,9 @@ namespace TvPlay001.Views
                         // category stays usable until the app is updated.
                         if (Configurar.Versao.Force)
                         {
-                            Configurar.itemsViewModel.Items.Clear();
+                            // The bound list is changed on the main thread, as are the alert and
+                            // the reloads below.
+                            await Device.InvokeOnMainThreadAsync(() => Configurar.itemsViewModel.Items.Clear());
 
                             Device.OpenUri(new Uri(Configurar.Versao.URLAPK));
                             UserDialogs.Instance.Loading().Hide();
@@ -158,7 +160,7 @@ namespace TvPlay001.Views
                         {
                             // This update is optional. If the user declines, the list checks below
                             // still run.
-                            bool resp = await DisplayAlert(Configurar.Titulo, "Temos uma nova versão do aplicativo disponível. Deseja atualizar agora?", "Sim", "Não");
+                            bool resp = await Device.InvokeOnMainThreadAsync(() => DisplayAlert(Configurar.Titulo, "Temos uma nova versão do aplicativo disponível. Deseja atualizar agora?", "Sim", "Não"));
 
                             if (resp)
                             {
@@ -185,7 +187,11 @@ namespace TvPlay001.Views
 
 
                     // Every server field is copied onto the stored record after any refresh, so
-                    // the next start compares against what was just downloaded.
+                    // the next start compares against what was just downloaded. With no record
+                    // stored, a new one is created for it.
+                    if (ret == null)
+                        using (var db = new Repositorio.Versao())
+                            db.Insert(ret = new Models.Versao());
                     ret.Message = Configurar.Versao.Message;
                     ret.Toast = Configurar.Versao.Toast;
                     ret.VersaoApp = Configurar.Versao.VersaoApp;
@@ -206,8 +212,8 @@ namespace TvPlay001.Views
                         db.Update(ret);
                     }
                     // The list is reloaded from storage, so a refresh done above shows on screen.
-                    Configurar.itemsViewModel.LoadItemsCommand.Execute(null);
-                    UserDialogs.Instance.Loading().Hide();
+                    await Device.InvokeOnMainThreadAsync(() => Configurar.itemsViewModel.LoadItemsCommand.Execute(null));
+                    UserDialogs.Instance.HideLoading();
                     if (Configurar.Versao.HabilitarCompartilhamento && Configurar.VersaoCompleta)
                     {
 
@@ -264,8 +270,8 @@ namespace TvPlay001.Views
             {
                 await Refresh_();
 
-                Configurar.itemsViewModel.LoadItemsCommand.Execute(null);
-                UserDialogs.Instance.Loading().Hide();
+                await Device.InvokeOnMainThreadAsync(() => Configurar.itemsViewModel.LoadItemsCommand.Execute(null));
+                UserDialogs.Instance.HideLoading();
             }).Start();
         }
 
@@ -274,7 +280,7 @@ namespace TvPlay001.Views
         {
             // The loading dialog opened here stays open. Each caller hides it after reloading the
             // list.
-            UserDialogs.Instance.Loading("Aguarde");
+            UserDialogs.Instance.ShowLoading("Aguarde");
             await Task.Delay(500);
             await new Atualiza().InitApi();
         }
@@ -433,7 +439,7 @@ namespace TvPlay001.Views
                 {
                     await PopupNavigation.Instance.PushAsync(new CompartilharPage(), true);
                 }
-                else if (item.Id == "IDOPENURI1" || item.Id == "IDOPENURI2" || item.Id == "IDOPENURI3" || item.Id == "IDOPENURI4" || item.Id == "IDOPENURI5" || item.Id == "IDOPENURI6" || item.Id == "IDOPENURI7" || item.Id == "IDOPENURI9" || item.Id == "IDOPENURI10")
+                else if (item.Id == "IDOPENURI1" || item.Id == "IDOPENURI2" || item.Id == "IDOPENURI3" || item.Id == "IDOPENURI4" || item.Id == "IDOPENURI5" || item.Id == "IDOPENURI6" || item.Id == "IDOPENURI7" || item.Id == "IDOPENURI8" || item.Id == "IDOPENURI9" || item.Id == "IDOPENURI10")
                 {
                     // For these IDs the Image field holds the address that is opened.
                     Device.OpenUri(new Uri(item.Image));

@@ -19,7 +19,7 @@ namespace TvPlay001.Views
             searchBarPesquisa.SearchCommand = new Command(async () =>
             {
                 await DependencyService.Get<IAdmobInterstitialAds>().Display(Configurar.InterstitialAdId);
-                global::Acr.UserDialogs.UserDialogs.Instance.Loading("Pesquisando");
+                global::Acr.UserDialogs.UserDialogs.Instance.ShowLoading("Pesquisando");
                 await System.Threading.Tasks.Task.Delay(2000);
                 // The text is read before being cleared below; reversing these two steps would
                 // search for an empty string.
@@ -29,8 +29,7 @@ namespace TvPlay001.Views
                 // on.
                 MediaList.ItemsSource = viewModel.Pesquisa;
                 searchBarPesquisa.Text = string.Empty;
-                // Loading() with no arguments is used only to get the dialog and hide it.
-                global::Acr.UserDialogs.UserDialogs.Instance.Loading().Hide();
+                global::Acr.UserDialogs.UserDialogs.Instance.HideLoading();
             });
         }
 

@@ -93,7 +93,10 @@ namespace TvPlay001.Views
 					await DependencyService.Get<Controles.ITeste>().Init(player);
 				}
 			}
-			catch { }
+			catch (Exception erro)
+			{
+				await DisplayAlert(Configurar.Titulo, erro.Message, "OK");
+			}
 		}
 	}
 }
