@@ -103,7 +103,10 @@ namespace Android.Widget
         public void SetAnchorView(View view) { }
     }
 
-    /// <summary>Fetches its address with its headers: a 2xx answer is played, anything else is an error.</summary>
+    /// <summary>
+    /// Fetches its address with its headers: a 2xx answer is played, anything else is an error.
+    /// Pause pauses a playing video, and Start plays it again.
+    /// </summary>
     public class VideoView : View
     {
         Android.Net.Uri endereco;
