@@ -106,7 +106,7 @@ public class UnidadeTests : IDisposable
         using (var conexao = await ouvinte.AcceptTcpClientAsync())
         {
             var fluxo = conexao.GetStream();
-            await fluxo.ReadAsync(new byte[8192], 0, 8192);
+            await new StreamReader(fluxo).ReadLineAsync();
             var corpo = File.ReadAllBytes(Dados("versao.json"));
             await fluxo.WriteAsync(Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Length: {corpo.Length}\r\nConnection: close\r\n\r\n").Concat(corpo).ToArray());
         }
