@@ -1,5 +1,6 @@
 // Stand-in of Firebase: holds a device token and hands the console's `push TITLE | BODY` (a bare
-// `push` is a data-only message) and `token` to the app's services found by their IntentFilter actions.
+// `push` is a data-only message) and `token` to the app's services found by their IntentFilter
+// actions.
 using System;
 using System.Linq;
 using System.Reflection;
