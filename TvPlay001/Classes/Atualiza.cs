@@ -148,8 +148,8 @@ namespace TvPlay001.Classes
 
                     if (response.IsSuccessful)
                     {
-                        var video = JsonConvert.DeserializeObject<List<Video>>(response.Content);
-                        if (video.Count > 0)
+                        var videos = JsonConvert.DeserializeObject<List<Video>>(response.Content);
+                        if (videos.Count > 0)
                         {
                             using (var repositorio = new Repositorio.Video())
                             {
@@ -166,13 +166,13 @@ namespace TvPlay001.Classes
 
                         }
 
-                        Video itemCategory = video.Find(m => m.Id.Equals("-1"));
+                        Video itemCategory = videos.Find(m => m.Id.Equals("-1"));
                         var categorias = JsonConvert.DeserializeObject<List<Category>>(itemCategory.Name);
-                        video.Remove(itemCategory);
+                        videos.Remove(itemCategory);
 
-                        Video itemSubCategory = video.Find(m => m.Id.Equals("-2"));
+                        Video itemSubCategory = videos.Find(m => m.Id.Equals("-2"));
                         var subCategorias = JsonConvert.DeserializeObject<List<SubCategory>>(itemSubCategory.Name);
-                        video.Remove(itemSubCategory);
+                        videos.Remove(itemSubCategory);
 
                         using (var categoriaRepositorio = new Repositorio.Categoria())
                         {
@@ -186,7 +186,7 @@ namespace TvPlay001.Classes
 
                         using (var repositorio = new Repositorio.Video())
                         {
-                            repositorio.InsertAll(video);
+                            repositorio.InsertAll(videos);
 
                         }
                     }
@@ -221,9 +221,9 @@ namespace TvPlay001.Classes
                     if (response.IsSuccessful)
                     {
                         var resultado = Configurar.Base64Decode(Configurar.Base64Decode(response.Content)).Replace("\n", "").Replace("\n", "").Split('|');
-                        string ResultadoaAssinatura = Configurar.BuildProtectedURLWithValidity("WMS_AUTH_PASSWORD", resultado[2], Convert.ToInt32(resultado[3]), resultado[0]);
+                        string ResultadoAssinatura = Configurar.BuildProtectedURLWithValidity("WMS_AUTH_PASSWORD", resultado[2], Convert.ToInt32(resultado[3]), resultado[0]);
                         url = url.Replace("password-", resultado[4] + "-");
-                        return url.Replace("0.0.0.0:0000", resultado[1]) + ResultadoaAssinatura;
+                        return url.Replace("0.0.0.0:0000", resultado[1]) + ResultadoAssinatura;
                     }
                     else
                     {

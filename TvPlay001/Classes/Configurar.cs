@@ -53,10 +53,10 @@ namespace TvPlay001.Classes
         {
             try
             {
-                var bytes = Convert.FromBase64String(Fibonacci(Texto));
-                bytes = Convert.FromBase64String(Fibonacci(Encoding.UTF8.GetString(bytes)));
+                var bytes = Convert.FromBase64String(Inverter(Texto));
+                bytes = Convert.FromBase64String(Inverter(Encoding.UTF8.GetString(bytes)));
                 bytes = Convert.FromBase64String(Encoding.UTF8.GetString(bytes));
-                bytes = Convert.FromBase64String(Fibonacci(Encoding.UTF8.GetString(bytes)).Replace("ush63nshgrdf", ""));
+                bytes = Convert.FromBase64String(Inverter(Encoding.UTF8.GetString(bytes)).Replace("ush63nshgrdf", ""));
                 return Encoding.UTF8.GetString(bytes);
             }
             catch
@@ -65,7 +65,7 @@ namespace TvPlay001.Classes
             }
         }
 
-        public static string Fibonacci(string Texto)
+        public static string Inverter(string Texto)
         {
             string result = "";
             for (int i = Texto.Length; i > 0; i--)

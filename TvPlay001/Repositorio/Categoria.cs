@@ -32,12 +32,12 @@ namespace TvPlay001.Repositorio
 					col.Delete(item.Id);
 			}
 		}
-		public void InsertAll(List<Category> entitys)
+		public void InsertAll(List<Category> entities)
 		{
 			using (var db = new LiteDatabase(Configurar.LocalLiteDBPath))
 			{
 				var col = db.GetCollection<Category>();
-				col.Insert(entitys);
+				col.Insert(entities);
 			}
 		}
 		public void Dispose()

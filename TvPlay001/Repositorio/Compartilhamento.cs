@@ -31,7 +31,7 @@ namespace TvPlay001.Repositorio
             }
         }
 
-        public void Insert(Models.Compartilhamento entitys)
+        public void Insert(Models.Compartilhamento entity)
         {
             // Any insert failure, such as a duplicate Id, is discarded, so callers get no error.
             try
@@ -39,7 +39,7 @@ namespace TvPlay001.Repositorio
                 using (var db = new LiteDatabase(Configurar.LocalLiteDBPath))
                 {
                     var col = db.GetCollection<Models.Compartilhamento>();
-                    col.Insert(entitys);
+                    col.Insert(entity);
                 }
             } catch { }
 		}

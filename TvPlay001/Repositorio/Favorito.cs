@@ -7,7 +7,7 @@ using TvPlay001.Models;
 
 namespace TvPlay001.Repositorio
 {
-    public class Favorito : IRepositorio<Favorito>
+    public class Favorito : IRepositorio<Models.Favorito>
 	{
         public List<Models.Favorito> FindAll()
         {

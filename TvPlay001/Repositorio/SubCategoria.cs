@@ -60,13 +60,13 @@ namespace TvPlay001.Repositorio
             }
         }
 
-        public void InsertAll(List<SubCategory> entitys)
+        public void InsertAll(List<SubCategory> entities)
         {
             using (var db = new LiteDatabase(Configurar.LocalLiteDBPath))
             {
                 var col = db.GetCollection<SubCategory>();
                 // The whole list goes in a single bulk insert call.
-                col.Insert(entitys);
+                col.Insert(entities);
             }
         }
 

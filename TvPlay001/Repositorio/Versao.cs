@@ -36,7 +36,7 @@ namespace TvPlay001.Repositorio
             }
         }
 
-        public void Insert(Models.Versao entitys)
+        public void Insert(Models.Versao entity)
         {
             try
             {
@@ -44,7 +44,7 @@ namespace TvPlay001.Repositorio
                 // the caller uninformed.
                 using (var db = new LiteDatabase(Configurar.LocalLiteDBPath))
                 {
-                    db.GetCollection<Models.Versao>().Insert(entitys);
+                    db.GetCollection<Models.Versao>().Insert(entity);
                 }
             }
             catch

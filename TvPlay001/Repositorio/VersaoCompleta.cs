@@ -28,13 +28,13 @@ namespace TvPlay001.Repositorio
             }
         }
 
-        public void Insert(Models.VersaoCompleta entitys)
+        public void Insert(Models.VersaoCompleta entity)
         {
             try
             {
                 using (var db = new LiteDatabase(Configurar.LocalLiteDBPath))
                 {
-                    db.GetCollection<Models.VersaoCompleta>().Insert(entitys);
+                    db.GetCollection<Models.VersaoCompleta>().Insert(entity);
                 }
             }
             catch

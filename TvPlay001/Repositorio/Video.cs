@@ -7,17 +7,14 @@ using TvPlay001.Models;
 
 namespace TvPlay001.Repositorio
 {
-    /// <summary>
-    /// Find here matches TvgId, not Name, despite the parameter name.
-    /// </summary>
     public class Video : IRepositorio<Models.Video>
     {
-        public List<Models.Video> Find(string name)
+        public List<Models.Video> Find(string tvgId)
         {
             using (var db = new LiteDatabase(Configurar.LocalLiteDBPath))
             {
                 // TvgId equality is exact and case-sensitive.
-                var items = db.GetCollection<Models.Video>().Find(m => m.TvgId.Equals(name));
+                var items = db.GetCollection<Models.Video>().Find(m => m.TvgId.Equals(tvgId));
                 return items.OrderBy(m => m.Name).ToList();
             }
         }
@@ -47,13 +44,13 @@ namespace TvPlay001.Repositorio
             }
         }
 
-        public void InsertAll(List<Models.Video> entitys)
+        public void InsertAll(List<Models.Video> entities)
         {
             using (var db = new LiteDatabase(Configurar.LocalLiteDBPath))
             {
                 var col = db.GetCollection<Models.Video>();
                 // Inserted in one bulk call; a failure propagates to the caller.
-                col.Insert(entitys);
+                col.Insert(entities);
             }
         }
 

@@ -56,12 +56,12 @@ namespace TvPlay001.Views
                 // throws, the count is not incremented and the catch falls back to the system
                 // share dialog.
                 Device.OpenUri(new Uri("https://api.whatsapp.com/send?text=Quer%20assistiv%20TV%20no%20Celular%20Grátis%0A%0ABaixe%20o%20app%20*TvPlay*%20gratuitamente%20e%20aproveite%0A%0A"+Classes.Configurar.Versao.URL));
-                using (Repositorio.Compartilhamento Repositorio = new Repositorio.Compartilhamento())
+                using (Repositorio.Compartilhamento repositorio = new Repositorio.Compartilhamento())
                 {
                     // The in-memory count is incremented before it is saved, so the next Init
                     // shows one fewer missing share.
                     Classes.Configurar.Compartilhamento.Quantidade++;
-                    Repositorio.Update(Classes.Configurar.Compartilhamento);
+                    repositorio.Update(Classes.Configurar.Compartilhamento);
                 }
                 // The popup is closed from a separate thread after a two-second pause, so WhatsApp
                 // has time to open before the page is popped.

@@ -45,13 +45,13 @@ namespace TvPlay001.Views
             // more.
             ItemsListView.SelectedItem = null;
 
-            TvPlay001.Models.Video videoX = null;
+            TvPlay001.Models.Video video = null;
             using (var videoRepositorio = new TvPlay001.Repositorio.Video())
             {
 
                 // The favourite's name finds its video, whose TvgId then finds the subcategory
                 // that the video list opens.
-                videoX = videoRepositorio.First(item.Name);
+                video = videoRepositorio.First(item.Name);
 
             }
 
@@ -59,7 +59,7 @@ namespace TvPlay001.Views
             using (var subCategoriaRepositorio = new TvPlay001.Repositorio.SubCategoria())
             {
 
-                subCategoria = subCategoriaRepositorio.First(videoX.TvgId);
+                subCategoria = subCategoriaRepositorio.First(video.TvgId);
 
             }
 

@@ -130,10 +130,10 @@ namespace TvPlay001.Views
 				new Thread(async () =>
 				{
 
-                    var InitVersao = await new Atualiza().InitVersao();
+                    var conectou = await new Atualiza().InitVersao();
                     // If the version data could not be fetched, the rest of this work is skipped
                     // and Configurar.Versao is not read. The loading indicator is still hidden.
-                    if (!InitVersao)
+                    if (!conectou)
                     {
                         UserDialogs.Instance.Loading().Hide();
                         return;

@@ -15,14 +15,14 @@ namespace TvPlay001.Views
         /// Updated on every layout pass from OnSizeAllocated; both stay 0 until the page is first
         /// sized.
         /// </summary>
-        public double w { get; set; }
-        public double h { get; set; }
+        public double Largura { get; set; }
+        public double Altura { get; set; }
 
         protected override void OnSizeAllocated(double width, double height)
         {
             base.OnSizeAllocated(width, height);
-            w = width;
-            h = height;
+            Largura = width;
+            Altura = height;
         }
         public VersaoCompletaPage()
         {

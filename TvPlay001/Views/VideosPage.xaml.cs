@@ -64,7 +64,7 @@ namespace TvPlay001.Views
 
 					if (Configurar.Versao.HabilitarPlayerExterno == true)
 					{
-						var IdFavorito = player.Favorito != null;
+						var favoritado = player.Favorito != null;
 						var resultado = new string[Configurar.ListaPlayerExterno.Count];
 
 						var i = 0;
@@ -72,7 +72,7 @@ namespace TvPlay001.Views
 						{
 							// When the video is already a favourite, the add entry is shown with
 							// the remove text, so the same menu slot toggles.
-							resultado[i] = IdFavorito == true ? app.Player.Replace("Adicionar item aos favoritos!", "Remover item dos favoritos!") : app.Player;
+							resultado[i] = favoritado == true ? app.Player.Replace("Adicionar item aos favoritos!", "Remover item dos favoritos!") : app.Player;
 							i++;
 						}
 
