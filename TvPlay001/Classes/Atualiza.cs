@@ -220,7 +220,7 @@ namespace TvPlay001.Classes
                     IRestResponse response = await client.ExecuteAsync(request);
                     if (response.IsSuccessful)
                     {
-                        var resultado = Configurar.Base64Decode(Configurar.Base64Decode(response.Content)).Replace("\n", "").Replace("\n", "").Split('|');
+                        var resultado = Configurar.Base64Decode(Configurar.Base64Decode(response.Content)).Replace("\n", "").Split('|');
                         string ResultadoAssinatura = Configurar.BuildProtectedURLWithValidity("WMS_AUTH_PASSWORD", resultado[2], Convert.ToInt32(resultado[3]), resultado[0]);
                         url = url.Replace("password-", resultado[4] + "-");
                         return url.Replace("0.0.0.0:0000", resultado[1]) + ResultadoAssinatura;

@@ -77,9 +77,7 @@ namespace TvPlay001.Classes
 
         public static string BuildProtectedURLWithValidity(string password, string ip, int valid, string date_time)
         {
-            int valid_minutes = valid;
-            string updated_ip = ip;
-            string hash_string = updated_ip + password + date_time + valid_minutes.ToString();
+            string hash_string = ip + password + date_time + valid.ToString();
             byte[] myBytes = new byte[hash_string.Length];
             int i = 0;
             foreach (char character in hash_string)
@@ -88,7 +86,7 @@ namespace TvPlay001.Classes
             }
             byte[] myBytes1 = new MD5CryptoServiceProvider().ComputeHash(myBytes);
             String hash_value = Convert.ToBase64String(myBytes1);
-            string urlRaw = "server_time=" + date_time + "&hash_value=" + hash_value + "&validminutes=" + valid_minutes.ToString();
+            string urlRaw = "server_time=" + date_time + "&hash_value=" + hash_value + "&validminutes=" + valid.ToString();
             string URL = Convert.ToBase64String(Encoding.UTF8.GetBytes(urlRaw));
             return "?wmsAuthSign=" + URL;
         }

@@ -29,7 +29,7 @@ namespace TvPlay001.Repositorio
         {
             using (var db = new LiteDatabase(Configurar.LocalLiteDBPath))
             {
-                // Only exact, case-sensitive matches on Category are returned.
+                // Only whole matches on Category are returned, in any case.
                 var items = db.GetCollection<SubCategory>().Find(m => m.Category.Equals(idCategoria));
                 return items.OrderBy(m => m.Name).ToList();
             }
@@ -39,8 +39,7 @@ namespace TvPlay001.Repositorio
         {
             using (var db = new LiteDatabase(Configurar.LocalLiteDBPath))
             {
-                var items = db.GetCollection<SubCategory>().Find(m => m.Name.Equals(name)).FirstOrDefault();
-                return items;
+                return db.GetCollection<SubCategory>().Find(m => m.Name.Equals(name)).FirstOrDefault();
             }
         }
 

@@ -13,7 +13,7 @@ namespace TvPlay001.Repositorio
         {
             using (var db = new LiteDatabase(Configurar.LocalLiteDBPath))
             {
-                // TvgId equality is exact and case-sensitive.
+                // LiteDB compares strings without regard to case, so TvgId matches in any case.
                 var items = db.GetCollection<Models.Video>().Find(m => m.TvgId.Equals(tvgId));
                 return items.OrderBy(m => m.Name).ToList();
             }
@@ -23,9 +23,8 @@ namespace TvPlay001.Repositorio
         {
             using (var db = new LiteDatabase(Configurar.LocalLiteDBPath))
             {
-                // Returns the first video with this exact Name, or null when none match.
-                var items = db.GetCollection<Models.Video>().Find(m => m.Name.Equals(name)).FirstOrDefault();
-                return items;
+                // Returns the first video with this Name, in any case, or null when none match.
+                return db.GetCollection<Models.Video>().Find(m => m.Name.Equals(name)).FirstOrDefault();
             }
         }
 

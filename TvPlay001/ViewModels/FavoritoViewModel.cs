@@ -16,7 +16,7 @@ namespace TvPlay001.ViewModels
         {
             Title = "Favoritos";
             Items = new ObservableCollection<Favorito>();
-            LoadItemsCommand = new Command(async () => ExecuteLoadItemsCommand());
+            LoadItemsCommand = new Command(() => ExecuteLoadItemsCommand());
         }
 
         /// <summary>

@@ -27,8 +27,8 @@ namespace TvPlay001.ViewModels
             Title = Configurar.Titulo;
             Items = new ObservableCollection<Category>();
             Pesquisa = new ObservableCollection<SubCategory>();
-            LoadItemsCommand = new Command(async () => ExecuteLoadItemsCommand());
-            LoadPesquisaCommand = new Command(async () => ExecuteLoadPesquisaCommand());
+            LoadItemsCommand = new Command(() => ExecuteLoadItemsCommand());
+            LoadPesquisaCommand = new Command(() => ExecuteLoadPesquisaCommand());
             FiltroVideo = "";
         }
 

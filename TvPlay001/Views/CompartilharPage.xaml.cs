@@ -39,7 +39,7 @@ namespace TvPlay001.Views
                     this.qtd.Text = "Falta apenas " + (5 - Classes.Configurar.Compartilhamento.Quantidade).ToString() + " compartilhamento";
                     return;
                 }
-                this.qtd.Text = "Faltam " + (5 - Classes.Configurar.Compartilhamento.Quantidade).ToString().ToString() + " compartilhamentos";
+                this.qtd.Text = "Faltam " + (5 - Classes.Configurar.Compartilhamento.Quantidade).ToString() + " compartilhamentos";
             }
             catch
             {

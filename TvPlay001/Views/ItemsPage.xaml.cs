@@ -341,7 +341,6 @@ namespace TvPlay001.Views
             // storage. On first use it is created and must be typed twice the same way.
             if (item.Name.Contains("*"))
             {
-                var test = DependencyService.Get<ITeste>();
                 using (var db = new Repositorio.Senha())
                 {
                     if (db.Find() == null)

@@ -67,7 +67,7 @@ namespace TvPlay001.Views
                 await DisplayAlert(Configurar.Titulo, "Indisponível no momento", "OK");
                 return;
             }
-            Device.OpenUri(new Uri($"{Configurar.Versao.Contato}"));
+            Device.OpenUri(new Uri(Configurar.Versao.Contato));
         }
     }
 }

@@ -84,7 +84,7 @@ namespace TvPlay001.Views
 						// The remove text has no matching entry in ListaPlayerExterno, so it gets
 						// its own package name. Any other choice takes the package of the entry it
 						// matches.
-						player.Pacote = action == "Remover item dos favoritos!" ? "remove.favoritos" : Configurar.ListaPlayerExterno.FirstOrDefault(m => m.Player == action.ToString()).Pacote;
+						player.Pacote = action == "Remover item dos favoritos!" ? "remove.favoritos" : Configurar.ListaPlayerExterno.FirstOrDefault(m => m.Player == action).Pacote;
 					}
 
 					// WMSAuth runs only after a choice is made, so cancelling the menu skips it.
