@@ -151,7 +151,7 @@ namespace TvPlay001.Droid
             if (makeTranslucent)
             {
                 SetStatusBarColor(Android.Graphics.Color.Transparent);
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
                     Window.DecorView.SystemUiVisibility = (StatusBarVisibility)(SystemUiFlags.LayoutStable | SystemUiFlags.LayoutFullscreen);
                 }
@@ -168,7 +168,7 @@ namespace TvPlay001.Droid
                         SetStatusBarColor(statusBarColor);
                     }
                 }
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
                     // Clears the layout flags that the translucent branch sets.
                     Window.DecorView.SystemUiVisibility = 0;
@@ -221,7 +221,7 @@ namespace TvPlay001.Droid
         public async void OnRewarded(IRewardItem reward)
         {
             // The reward arrives before the ad closes, so the user is told to close it to go on.
-            Toast.MakeText(this, string.Format("Feche a propaganda para continuar."), ToastLength.Long).Show();
+            Toast.MakeText(this, "Feche a propaganda para continuar.", ToastLength.Long).Show();
 
             Rewarded = true;
         }
@@ -301,8 +301,8 @@ namespace TvPlay001.Droid
     [global::Android.App.Application]
     public class MainApplication : Application, Application.IActivityLifecycleCallbacks
     {
-        public MainApplication(IntPtr handle, JniHandleOwnership transer)
-          : base(handle, transer)
+        public MainApplication(IntPtr handle, JniHandleOwnership transfer)
+          : base(handle, transfer)
         {
         }
 
@@ -379,9 +379,9 @@ namespace TvPlay001.Droid
         {
             base.OnMessageReceived(message);
 
-            SendNotificatios(message);
+            SendNotification(message);
         }
-        public void SendNotificatios(Firebase.Messaging.RemoteMessage message)
+        public void SendNotification(Firebase.Messaging.RemoteMessage message)
         {
             // Only messages with a notification payload are handled; a data-only message, whose
             // GetNotification() is null, is ignored.
@@ -390,28 +390,28 @@ namespace TvPlay001.Droid
             var body = message.GetNotification().Body;
             var title = message.GetNotification().Title;
 
-            var bulider = new Notification.Builder(this);
+            var builder = new Notification.Builder(this);
             // From API 26 a notification without the channel that MainActivity creates is dropped.
             if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
-                bulider.SetChannelId(MainActivity.CHANNEL_ID);
-            bulider.SetSmallIcon(Resource.Drawable.icon);
+                builder.SetChannelId(MainActivity.CHANNEL_ID);
+            builder.SetSmallIcon(Resource.Drawable.icon);
             var intent = new Intent(this, typeof(MainActivity));
             // ClearTop brings back the existing MainActivity and removes any activities above it,
             // instead of stacking a new one.
             intent.AddFlags(ActivityFlags.ClearTop);
-            var pendingInten = PendingIntent.GetActivity(this, 0, intent, 0);
-            bulider.SetContentIntent(pendingInten);
-            bulider.SetLargeIcon(BitmapFactory.DecodeResource(Resources, Resource.Drawable.icon));
+            var pendingIntent = PendingIntent.GetActivity(this, 0, intent, 0);
+            builder.SetContentIntent(pendingIntent);
+            builder.SetLargeIcon(BitmapFactory.DecodeResource(Resources, Resource.Drawable.icon));
 
-            bulider.SetContentTitle(title);
-            bulider.SetContentText(body);
-            bulider.SetDefaults(NotificationDefaults.Sound);
-            bulider.SetAutoCancel(true);
+            builder.SetContentTitle(title);
+            builder.SetContentText(body);
+            builder.SetDefaults(NotificationDefaults.Sound);
+            builder.SetAutoCancel(true);
 
             var manager = (NotificationManager)GetSystemService(Context.NotificationService);
             // The fixed id 1 makes each new message replace the previous notification rather than
             // add another.
-            manager.Notify(1, bulider.Build());
+            manager.Notify(1, builder.Build());
         }
     }
 

@@ -9,7 +9,7 @@ namespace TvPlay001.Droid.Renderer
     public static class Intersticial
     {
         public static InterstitialAd AdInterstitial;
-        public static AdRequest requestBuilder;
+        public static AdRequest adRequest;
 
         /// <summary>
         /// Replaces the shared ad with a new one and starts loading it; IsLoaded stays false until
@@ -21,11 +21,11 @@ namespace TvPlay001.Droid.Renderer
             {
                 AdUnitId = adId
             };
-            requestBuilder = new AdRequest.Builder()
+            adRequest = new AdRequest.Builder()
                 .AddTestDevice("12B99A2A8BC3183C10C9363BDA12EAE3")
                 .AddTestDevice("3A6CB6C87A9933E3B62752D2951A2DD9")
                 .Build();
-            AdInterstitial.LoadAd(requestBuilder);
+            AdInterstitial.LoadAd(adRequest);
         }
     }
 }

@@ -287,12 +287,12 @@ namespace TvPlay001.Droid.Renderer
         public async Task Init(PlayerPath path)
         {
             Intent intent = new Intent();
-            var paths = Android.Net.Uri.Parse(path.URL);
+            var uri = Android.Net.Uri.Parse(path.URL);
             if (path.Pacote == "com.sytetor.lista")
             {
                 // No package is set, so the system resolves the handler or shows a chooser.
                 intent = new Intent(Intent.ActionView);
-                intent.SetDataAndType(paths, "video/*");
+                intent.SetDataAndType(uri, "video/*");
                 intent.PutExtra("title", Configurar.Titulo);
             }
             else if (path.Pacote == "com.iptvplay.interno")
@@ -308,7 +308,7 @@ namespace TvPlay001.Droid.Renderer
                 // the built-in player, so the install alert appears only if that launch also
                 // fails.
                 intent.SetPackage(path.Pacote);
-                intent.SetData(paths);
+                intent.SetData(uri);
                 intent.SetFlags(ActivityFlags.NewTask);
                 try
                 {
@@ -366,7 +366,7 @@ namespace TvPlay001.Droid.Renderer
 
                 intent = new Intent(Intent.ActionView);
                 intent.SetPackage(path.Pacote);
-                intent.SetDataAndType(paths, "video/*");
+                intent.SetDataAndType(uri, "video/*");
                 intent.PutExtra("title", Configurar.Titulo);
                 // The User-Agent is the fixed prefix followed by Versao.User. It is sent as a flat
                 // key/value array under "headers".
@@ -379,7 +379,7 @@ namespace TvPlay001.Droid.Renderer
                 intent = new Intent(Intent.ActionView);
                 intent.SetPackage(path.Pacote);
                 // Normalizing lowercases the Uri scheme and the MIME type before matching.
-                intent.SetDataAndTypeAndNormalize(paths, "video/*");
+                intent.SetDataAndTypeAndNormalize(uri, "video/*");
                 intent.PutExtra("title", Configurar.Titulo);
             }
             else if (path.Pacote.Contains("com.sytetor.playerapp"))
@@ -395,7 +395,7 @@ namespace TvPlay001.Droid.Renderer
             {
                 intent = new Intent(Intent.ActionView);
                 intent.SetPackage("com.sytetor.vlc");
-                intent.SetDataAndTypeAndNormalize(paths, "video/*");
+                intent.SetDataAndTypeAndNormalize(uri, "video/*");
                 intent.PutExtra("title", Configurar.Titulo);
             }
             else
@@ -403,7 +403,7 @@ namespace TvPlay001.Droid.Renderer
                 // Any other package gets both a plain "User-Agent" extra and the "headers" array,
                 // so players reading either form receive it.
                 intent = new Intent(Intent.ActionView);
-                intent.SetDataAndType(paths, "video/*");
+                intent.SetDataAndType(uri, "video/*");
                 intent.PutExtra("title", Configurar.Titulo);
                 intent.SetPackage(path.Pacote);
                 var user = "Ixrodor" + Configurar.Versao.User;
@@ -422,11 +422,11 @@ namespace TvPlay001.Droid.Renderer
             {
                 if (path.Pacote.Contains("com.sytetor.playerapp"))
                 {
-                    OpenAlertPacke("Disponibilizamos um novo Player Interno com várias melhorias, clique a baixo para instalar!", path.Pacote, path.URL);
+                    OpenAlertPackage("Disponibilizamos um novo Player Interno com várias melhorias, clique a baixo para instalar!", path.Pacote, path.URL);
                 }
                 else
                 {
-                    OpenAlertPacke("Você não tem o '" + path.Player + "' instalado, clique a baixo para instalar!", path.Pacote, path.URL);
+                    OpenAlertPackage("Você não tem o '" + path.Player + "' instalado, clique a baixo para instalar!", path.Pacote, path.URL);
                 }
             }
         }
@@ -435,7 +435,7 @@ namespace TvPlay001.Droid.Renderer
         /// Shows a prompt to install the player. There is no await here, so it runs synchronously.
         /// Errors while building or showing the dialog surface as a toast.
         /// </summary>
-        public async void OpenAlertPacke(string message, string pacote, string url)
+        public async void OpenAlertPackage(string message, string pacote, string url)
         {
             try
             {
